@@ -4,7 +4,6 @@ using System.Net.WebSockets;
 using System.Text;
 using AlroRo.DeviceSDK;
 using AlroRo.DeviceSDK.XLTDevice;
-using Vzota.Common;
 namespace AlroRo.DeviceSDK.HXDevice
 {
     /// <summary>

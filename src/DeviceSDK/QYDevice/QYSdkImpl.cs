@@ -1,7 +1,6 @@
 using AlroRo.DeviceSDK;
 using System;
 using System.Text;
-using Vzota.Common;
 namespace AlroRo.DeviceSDK.QYDevice
 {
     /// <summary>

@@ -102,7 +102,8 @@ namespace AlroRo.DeviceSDK.XLTDevice
                 uploadTopic,           // 上传主题
                 subTopic           // 订阅主题
             );
-            parseRet = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr));
+            // The SDK reads the document up to its first NUL, so one is sent after the text.
+            parseRet = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr + "\0"));
 
             return true;
         }
