@@ -2,8 +2,6 @@
 // which cannot be had here. Only the members QYSdkImpl calls. The cameras are read from
 // cameras.txt (the QY lines) and what the program writes to one is kept in SERIAL.json beside it.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -72,9 +70,6 @@ namespace AlroRo.DeviceSDK.QYDevice
             public byte ucQuality;
         }
 
-        private static readonly Dictionary<int, StandInCamera> added = new Dictionary<int, StandInCamera>();
-        private static int lastHandle;
-
         public static int Net_Init()
         {
             return 0;
@@ -119,27 +114,18 @@ namespace AlroRo.DeviceSDK.QYDevice
         /// </summary>
         public static int Net_AddCamera(string ip)
         {
-            StandInCamera camera = StandInCamera.Load("QY").FirstOrDefault(c => c.Ip == ip);
-            if (camera == null)
-                return -1;
-            lock (added)
-            {
-                added[++lastHandle] = camera;
-                return lastHandle;
-            }
+            int handle = StandInCamera.Open("QY", ip);
+            return handle != 0 ? handle : -1;
         }
 
         public static int Net_ConnCamera(int handle, UInt16 port, int timeout)
         {
-            return Find(handle) != null ? 0 : -1;
+            return StandInCamera.Opened(handle) != null ? 0 : -1;
         }
 
         public static int Net_DelCamera(int handle)
         {
-            lock (added)
-            {
-                return added.Remove(handle) ? 0 : -1;
-            }
+            return StandInCamera.Close(handle) ? 0 : -1;
         }
 
         public static int Net_QueryDevPlatform(int handle, ref T_DevPlatform platform)
@@ -180,20 +166,12 @@ namespace AlroRo.DeviceSDK.QYDevice
             return bytes;
         }
 
-        private static StandInCamera Find(int handle)
-        {
-            lock (added)
-            {
-                return added.TryGetValue(handle, out StandInCamera camera) ? camera : null;
-            }
-        }
-
         /// <summary>
         /// Fills value from the camera's file; a block never set keeps the caller's value.
         /// </summary>
         private static int Query<T>(int handle, string key, ref T value)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
             JToken stored = camera.ReadState()[key];
@@ -204,12 +182,10 @@ namespace AlroRo.DeviceSDK.QYDevice
 
         private static int Store<T>(int handle, string key, T value)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
-            JObject state = camera.ReadState();
-            state[key] = JToken.FromObject(value);
-            camera.WriteState(state);
+            camera.Store(key, JToken.FromObject(value));
             return 0;
         }
     }

@@ -20,6 +20,9 @@ namespace AlroRo
         public string Model;
         public string[] Topics = new string[0];
 
+        private static readonly Dictionary<int, StandInCamera> opened = new Dictionary<int, StandInCamera>();
+        private static int lastHandle;
+
         /// <summary>
         /// The folder named by CAMERA_STANDIN_DIR, else the current folder.
         /// </summary>
@@ -51,6 +54,40 @@ namespace AlroRo
         }
 
         /// <summary>
+        /// A handle for the vendor's camera listed at ip, 0 when none is listed.
+        /// </summary>
+        public static int Open(string vendor, string ip)
+        {
+            StandInCamera camera = Load(vendor).FirstOrDefault(c => c.Ip == ip);
+            if (camera == null)
+                return 0;
+            lock (opened)
+            {
+                opened[++lastHandle] = camera;
+                return lastHandle;
+            }
+        }
+
+        /// <summary>
+        /// The camera an open handle stands for, null for any other handle.
+        /// </summary>
+        public static StandInCamera Opened(int handle)
+        {
+            lock (opened)
+            {
+                return opened.TryGetValue(handle, out StandInCamera camera) ? camera : null;
+            }
+        }
+
+        public static bool Close(int handle)
+        {
+            lock (opened)
+            {
+                return opened.Remove(handle);
+            }
+        }
+
+        /// <summary>
         /// What the program has written to this camera, kept in SERIAL.json; empty at first.
         /// </summary>
         public JObject ReadState()
@@ -62,6 +99,16 @@ namespace AlroRo
         public void WriteState(JObject state)
         {
             File.WriteAllText(StatePath, state.ToString());
+        }
+
+        /// <summary>
+        /// Keeps one value under key in the camera's file.
+        /// </summary>
+        public void Store(string key, JToken value)
+        {
+            JObject state = ReadState();
+            state[key] = value;
+            WriteState(state);
         }
 
         private string StatePath => Path.Combine(Folder, Serial + ".json");

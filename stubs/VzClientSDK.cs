@@ -2,7 +2,6 @@
 // which cannot be had here. Only the members ZSSdkImpl calls. The cameras are read from
 // cameras.txt (the ZS lines) and what the program writes to one is kept in SERIAL.json beside it.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -75,8 +74,6 @@ namespace AlroRo.DeviceSDK.ZSDevice
         }
 
         private const int MaxTopics = 16;
-        private static readonly Dictionary<int, StandInCamera> opened = new Dictionary<int, StandInCamera>();
-        private static int lastHandle;
 
         public static int VzLPRClient_Setup()
         {
@@ -108,27 +105,17 @@ namespace AlroRo.DeviceSDK.ZSDevice
         /// </summary>
         public static int VzLPRClient_Open(string pStrIP, UInt16 wPort, string pStrUserName, string pStrPassword)
         {
-            StandInCamera camera = StandInCamera.Load("ZS").FirstOrDefault(c => c.Ip == pStrIP);
-            if (camera == null)
-                return 0;
-            lock (opened)
-            {
-                opened[++lastHandle] = camera;
-                return lastHandle;
-            }
+            return StandInCamera.Open("ZS", pStrIP);
         }
 
         public static int VzLPRClient_Close(int handle)
         {
-            lock (opened)
-            {
-                return opened.Remove(handle) ? 0 : -1;
-            }
+            return StandInCamera.Close(handle) ? 0 : -1;
         }
 
         public static int VzLPRClient_GetRemoteSoftWareVersion(int handle, ref int mainVer, ref int subVer, ref int time, ref int seqVer)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
             int[] parts = camera.Version.Split('.').Select(int.Parse).ToArray();
@@ -145,7 +132,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
         /// </summary>
         public static int VzLPRClient_HttpTransSend(int handle, string url, string request, byte[] reply, int replySize, int timeout)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
             string answer;
@@ -155,11 +142,9 @@ namespace AlroRo.DeviceSDK.ZSDevice
             }
             else
             {
-                JObject state = camera.ReadState();
-                JArray requests = state["requests"] as JArray ?? new JArray();
+                JArray requests = camera.ReadState()["requests"] as JArray ?? new JArray();
                 requests.Add(new JObject { ["url"] = url, ["body"] = JObject.Parse(request) });
-                state["requests"] = requests;
-                camera.WriteState(state);
+                camera.Store("requests", requests);
                 answer = "{\"state\":200}";
             }
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
@@ -173,7 +158,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
         /// </summary>
         public static int VzLPRClient_GetCameraConfig(int handle, int command, int channel, IntPtr buffer, int size)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
             JObject state = camera.ReadState();
@@ -199,25 +184,21 @@ namespace AlroRo.DeviceSDK.ZSDevice
         /// </summary>
         public static int VzLPRClient_SetCameraConfig(int handle, int command, int channel, IntPtr buffer, int size)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
-            JObject state = camera.ReadState();
             if (command == 1215)
             {
                 MQTT_TOPIC_LIST list = (MQTT_TOPIC_LIST)Marshal.PtrToStructure(buffer, typeof(MQTT_TOPIC_LIST));
-                state["topics"] = JArray.FromObject(list.items.Take(list.item_count));
+                camera.Store("topics", JArray.FromObject(list.items.Take(list.item_count)));
+                return 0;
             }
-            else if (command == 1217)
+            if (command == 1217)
             {
-                state["mqtt"] = JObject.FromObject(Marshal.PtrToStructure(buffer, typeof(MQTT_CONFIG_PARAM)));
+                camera.Store("mqtt", JObject.FromObject(Marshal.PtrToStructure(buffer, typeof(MQTT_CONFIG_PARAM))));
+                return 0;
             }
-            else
-            {
-                return -1;
-            }
-            camera.WriteState(state);
-            return 0;
+            return -1;
         }
 
         public static int VzLPRClient_SetOutputImageSize(int handle, int size, int quality)
@@ -227,7 +208,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
 
         public static int VzLPRClient_RebootDVR(int handle)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             return Record(handle, "reboots", (camera?.ReadState().Value<int?>("reboots") ?? 0) + 1);
         }
 
@@ -240,22 +221,12 @@ namespace AlroRo.DeviceSDK.ZSDevice
             return 0;
         }
 
-        private static StandInCamera Find(int handle)
-        {
-            lock (opened)
-            {
-                return opened.TryGetValue(handle, out StandInCamera camera) ? camera : null;
-            }
-        }
-
         private static int Record(int handle, string key, JToken value)
         {
-            StandInCamera camera = Find(handle);
+            StandInCamera camera = StandInCamera.Opened(handle);
             if (camera == null)
                 return -1;
-            JObject state = camera.ReadState();
-            state[key] = value;
-            camera.WriteState(state);
+            camera.Store(key, value);
             return 0;
         }
     }
