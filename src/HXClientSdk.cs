@@ -269,11 +269,11 @@ namespace AlroRo
                         imgByte = new byte[u32Len];
                         Array.Copy(pcPicData, 0, imgByte, 0, imgByte.Length);
                         // FileMode.Create replaces an existing file of the same name.
-                        FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write);
-                        BinaryWriter bw = new BinaryWriter(fs);
-                        bw.Write(imgByte);
-
-                        bw.Close();
+                        using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                        using (BinaryWriter bw = new BinaryWriter(fs))
+                        {
+                            bw.Write(imgByte);
+                        }
                     }
                 }
             }
@@ -479,10 +479,9 @@ namespace AlroRo
                 case 10:
                     szResult = "粉色";
                     break;
-                // Unknown codes, including 0 and anything above 10, give the same text as code 5.
-                // The result therefore cannot tell white from an unknown colour.
+                // Unknown codes, including 0 and anything above 10.
                 default:
-                    szResult = "白色";
+                    szResult = "未知";
                     break;
             }
             return szResult;

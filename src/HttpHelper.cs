@@ -7,7 +7,7 @@ namespace AlroRo
 {
     /// <summary>
     /// 简化的 HTTP 帮助类，提供同步风格的 POST 调用。
-    /// 注意：内部使用 Task.Run(...).Result 阻塞当前线程，调用方请在后台线程使用。
+    /// 注意：内部使用 Task.Run(...).GetAwaiter().GetResult() 阻塞当前线程，调用方请在后台线程使用。
     /// </summary>
     public class HttpHelper
     {
@@ -31,14 +31,14 @@ namespace AlroRo
                     "application/json"
                 );
                 // 发送POST请求并获取响应
-                var response = Task.Run(() => _httpClient.PostAsync(url, content)).Result;
+                var response = Task.Run(() => _httpClient.PostAsync(url, content)).GetAwaiter().GetResult();
                     
                 // Throws HttpRequestException for non-success codes, so a response body is
                 // returned only on 2xx.
                 response.EnsureSuccessStatusCode(); // 确保请求成功
                     
         // 读取响应内容
-                var responseContent = Task.Run(() => response.Content.ReadAsStringAsync()).Result;
+                var responseContent = Task.Run(() => response.Content.ReadAsStringAsync()).GetAwaiter().GetResult();
                     
                 return responseContent;
             }

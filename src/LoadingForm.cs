@@ -9,8 +9,8 @@ namespace AlroRo
     public class LoadingForm : Form
     {
         /// <summary>
-        /// Only read when processItems is null or empty; the constructor seeds it from processItems
-        /// and ignores the messages argument.
+        /// Only read when processItems is null or empty; the constructor seeds it from the messages
+        /// argument, else from processItems.
         /// </summary>
         private string[] loadingMessages;
         public string[] LoadingMessages
@@ -27,9 +27,9 @@ namespace AlroRo
         {
             InitializeComponent();
             this.processItems = processItems;
-            // Falls back to an empty array when processItems is null, so loadingMessages is never
-            // null after construction.
-            this.loadingMessages = processItems ?? new string[0];
+            // Falls back to processItems, then to an empty array, so loadingMessages is never null
+            // after construction.
+            this.loadingMessages = messages ?? processItems ?? new string[0];
             this.onCompleteCallback = completeCallback;
             SetupUI();
         }
@@ -89,8 +89,8 @@ namespace AlroRo
 
                 Label label = new Label();
                 label.Name = "statusLabel";
-                // With no process items this array is empty and indexing throws; the catch below
-                // swallows it, leaving the form without a status label.
+                // With no messages or process items this array is empty and indexing throws; the catch
+                // below swallows it, leaving the form without a status label.
                 label.Text = loadingMessages[0];
                 label.AutoSize = true;
                 label.Location = new Point(25, 40);

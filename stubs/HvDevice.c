@@ -34,6 +34,12 @@ void *HVAPI_OpenEx(const char *szIp, const char *szApiVer)
     return standin_open("XLT", szIp);
 }
 
+int HVAPI_CloseEx(void *hHandle)
+{
+    free(hHandle);
+    return 0;
+}
+
 int HVAPI_GetParamEx(void *hHandle, char *szParamDoc, int nBufLen, int *pnRetLen)
 {
     *pnRetLen = (int)standin_file(hHandle, ".xml", "rb", szParamDoc, nBufLen);

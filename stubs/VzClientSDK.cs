@@ -213,11 +213,14 @@ namespace AlroRo.DeviceSDK.ZSDevice
         }
 
         /// <summary>
-        /// The vendor's AES key is not known here: the text is only Base64-encoded.
+        /// The vendor's AES key is not known here: the text is only Base64-encoded. The native
+        /// buffer is the builder's capacity as the marshaller hands it over, so what does not fit
+        /// in it or in size is lost here, where the native library would write past it.
         /// </summary>
         public static int EncryptAesB64UserInfo(string text, StringBuilder output, int size)
         {
-            output.Append(Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? "")));
+            string encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(text ?? ""));
+            output.Append(encoded, 0, Math.Min(encoded.Length, Math.Min(size, output.Capacity)));
             return 0;
         }
 

@@ -30,17 +30,28 @@ namespace AlroRo.Tests
         [Fact]
         public void ZsCamerasGetTheBrokerAndTheConfiguredTopics()
         {
+            // The first camera's device-info reply is longer than the 10 KB offered, so it arrives
+            // cut and does not parse.
             using (var folder = new StandInFolder(
+                "ZS 1A2B3C4D-00000009 127.0.0.19 1.2.3.4 VZ-C3" + new string('x', 11000),
                 "ZS 1A2B3C4D-00000001 127.0.0.11 1.2.3.4 VZ-C3 plate,gate,other",
                 "ZS 1A2B3C4D-00000002 camera-2 1.2.3.4 VZ-C3 plate"))
             {
+                int firstHandle = StandInCamera.Open("ZS", "127.0.0.11");
+                StandInCamera.Close(firstHandle);
                 DeviceInfo info = Assert.Single(FindAndSet(new ZSSdkImpl())).Key;
                 Assert.Equal(("1A2B3C4D-00000001", "1.2.3.4", "VZ-C3"), (info.serialNo, info.version, info.type));
+                // Every client the search and the set opened is closed again.
+                int lastHandle = StandInCamera.Open("ZS", "127.0.0.11");
+                Assert.All(Enumerable.Range(firstHandle, lastHandle - firstHandle), h => Assert.Null(StandInCamera.Opened(h)));
 
                 JObject state = JObject.Parse(File.ReadAllText(folder.PathOf("1A2B3C4D-00000001.json")));
                 Assert.Equal(broker.cameraMqtt, (string)state["mqtt"]["server_addr"]);
                 Assert.Equal(int.Parse(broker.cameraMqttPort), (int)state["mqtt"]["server_port"]);
                 Assert.Equal(broker.userName, (string)state["mqtt"]["server_username"]);
+                var secret = new StringBuilder(128);
+                VzClientSDK.EncryptAesB64UserInfo(ConfigHelp.Oss.OssSecretKey, secret, 128);
+                Assert.Equal(secret.ToString(), (string)state["mqtt"]["oss_secret"]);
                 TopicSettings gate = ConfigHelp.GetTopicByShortName("gate");
                 Assert.Equal(new[] { gate.Pub, gate.Sub, "1" }, new[] { "pub", "sub", "enable" }.Select(k => (string)state["topics"][1][k]));
                 // A topic the settings do not name keeps the camera's own values.
@@ -87,6 +98,8 @@ namespace AlroRo.Tests
                 Assert.Equal((1, broker.cameraMqtt, int.Parse(broker.cameraMqttPort), broker.userName, broker.password, "landeza"),
                     (cfg.iMqttEn, cfg.acDomain, cfg.iPort, cfg.acUserName, cfg.acPassword, cfg.aucParkId));
                 Assert.Equal(ConfigHelp.Oss.OssBucket + "." + ConfigHelp.Oss.OssAddress, cfg.aucOssDomain);
+                // A camera that cannot be opened is not reported as configured.
+                Assert.False(new HXSdkImpl().SetDeviceConfig(new DeviceInfo { ip = "127.0.0.39", serialNo = "HX0039" }, broker));
             }
         }
 
@@ -127,6 +140,19 @@ namespace AlroRo.Tests
                 Assert.Equal(broker.cameraMqtt, Value("//KEY[@name='MQTTAddr']"));
                 Assert.Equal("upload/XLT001", Value("//KEY[@name='PublishTopic']"));
                 Assert.Equal(ConfigHelp.Oss.OssBucket, Value("//KEY[@name='BucketName']"));
+            }
+        }
+
+        [Fact]
+        public void XltSetAnswersFalseAndKeepsTheDocumentItCannotReadOrParse()
+        {
+            using (var folder = new StandInFolder("XLT XLT003 127.0.0.43 3.1.0 XLT-1", "XLT XLT004 127.0.0.44 3.1.0 XLT-1"))
+            {
+                File.WriteAllText(folder.PathOf("XLT004.xml"), "not a document");
+                Assert.False(new XLTSdkImpl().SetDeviceConfig(new DeviceInfo { ip = "127.0.0.43", serialNo = "XLT003" }, broker));
+                Assert.False(File.Exists(folder.PathOf("XLT003.xml")));
+                Assert.False(new XLTSdkImpl().SetDeviceConfig(new DeviceInfo { ip = "127.0.0.44", serialNo = "XLT004" }, broker));
+                Assert.Equal("not a document", File.ReadAllText(folder.PathOf("XLT004.xml")));
             }
         }
 

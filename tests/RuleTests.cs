@@ -122,7 +122,7 @@ namespace AlroRo.Tests
             Assert.True(HxClientSdk.GetIsPolice(HxClientSdk.ICE_PLATE_POL));
             Assert.True(HxClientSdk.GetIsPolice(HxClientSdk.ICE_PLATE_MILITARY));
             Assert.False(HxClientSdk.GetIsPolice(HxClientSdk.ICE_PLATE_POL | HxClientSdk.ICE_PLATE_WUJING));
-            Assert.Equal(("红色", "黑色", "白色"), (HxClientSdk.VehicleColor(1), HxClientSdk.VehicleColor(7), HxClientSdk.VehicleColor(11)));
+            Assert.Equal(("红色", "黑色", "未知"), (HxClientSdk.VehicleColor(1), HxClientSdk.VehicleColor(7), HxClientSdk.VehicleColor(11)));
             Assert.Equal(("面包车", "非机动车", "未知"), (HxClientSdk.VehicleType(2), HxClientSdk.VehicleType(6), HxClientSdk.VehicleType(0)));
         }
 

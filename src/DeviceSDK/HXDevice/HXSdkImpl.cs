@@ -119,75 +119,87 @@ namespace AlroRo.DeviceSDK.HXDevice
 
         /// <summary>
         /// Reads the camera's MQTT block, overwrites the fields below and writes it back, so any
-        /// field not set here keeps the camera's value. Returns true whatever the SDK calls report;
-        /// results are only logged.
+        /// field not set here keeps the camera's value. Returns false when the camera cannot be
+        /// opened or the block cannot be read or written; nothing is written after a failed read.
         /// </summary>
         public bool SetDeviceConfig(DeviceInfo info, MqttConfigDada mqttConfig)
         {
 
             IntPtr result = OpenClient(info.ip, 80);
             Console.WriteLine($"相机：{info.serialNo} 连接{(result!= IntPtr.Zero ? "成功" : "失败")}");
+            if (result == IntPtr.Zero)
+            {
+                return false;
+            }
+            try
+            {
+                var mqtt = ConfigHelp.Mqtt;
+                var oss = ConfigHelp.Oss;
 
-            var mqtt = ConfigHelp.Mqtt;
-            var oss = ConfigHelp.Oss;
+                //获取mqtt配置
+                var mqttCfg = new HxClientSdk.T_MqttCfgParam();
+                // Success is 1 here and for the set call below.
+                uint success = HxClientSdk.ICE_IPCSDK_GetMqttCfg(result, ref mqttCfg);
 
-            //获取mqtt配置
-            var mqttCfg = new HxClientSdk.T_MqttCfgParam();
-            // Success is 1 here and for the set call below.
-            uint success = HxClientSdk.ICE_IPCSDK_GetMqttCfg(result, ref mqttCfg);
-            
-            
-            Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
 
-            mqttCfg.iMqttEn = 1;
-            mqttCfg.iProtoType = 2; //2 http
-            mqttCfg.iCamIdType = 0;    // 1 sn
-            mqttCfg.iHeartEnable = 1;  //启用心跳
-            mqttCfg.interval = mqtt.HeartInterval; //心跳间隔
+                Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
+                if (success != 1)
+                {
+                    return false;
+                }
 
-            mqttCfg.iMaxSendCnt = 1;
+                mqttCfg.iMqttEn = 1;
+                mqttCfg.iProtoType = 2; //2 http
+                mqttCfg.iCamIdType = 0;    // 1 sn
+                mqttCfg.iHeartEnable = 1;  //启用心跳
+                mqttCfg.interval = mqtt.HeartInterval; //心跳间隔
 
-            mqttCfg.iPostIoInStatEn = 1; //回传IO变化车辆信息
-            // All eight IO inputs are switched on.
-            mqttCfg.ioInNum = new byte[8] { 1, 1, 1, 1, 1, 1, 1, 1 };
-            mqttCfg.iPostFullEn = 1; //回传大图
-            mqttCfg.iPostCloseupEn = 0; //回传小图
-            mqttCfg.iPostUart1DataEn = 1; //回传串口1数据
-            mqttCfg.iPostUart2DataEn = 1; //回传串口2数据
-            mqttCfg.aucParkId = Utils.TruncateString("landeza", 64);
-            mqttCfg.iAuthEn = 1;
-            mqttCfg.iTimeOut = 3;
-            mqttCfg.acDomain = Utils.TruncateString(mqttConfig.cameraMqtt, 128);
-            mqttCfg.iPort = Convert.ToInt32(mqttConfig.cameraMqttPort);
-            mqttCfg.acUserName = Utils.TruncateString(mqttConfig.userName, 64);
-            mqttCfg.acPassword = Utils.TruncateString(mqttConfig.password,64);
-            mqttCfg.iOssEn = 1;
-            mqttCfg.iQos = 0;
-            mqttCfg.iPicUploadType = 0;
-            mqttCfg.iOssServerOpt = 0;
-            mqttCfg.iOssTimeOut = 5;
+                mqttCfg.iMaxSendCnt = 1;
 
-            // Joins bucket and address with a dot, so "pics" and "store.local" give
-            // "pics.store.local". The result is cut to 128.
-            mqttCfg.aucOssDomain = Utils.TruncateString(oss.OssBucket + "." + oss.OssAddress, 128);
-            byte[] accessKey = Encoding.UTF8.GetBytes(oss.OssAccessKey);
-            byte[] accessSecret = Encoding.UTF8.GetBytes(oss.OssSecretKey);
+                mqttCfg.iPostIoInStatEn = 1; //回传IO变化车辆信息
+                // All eight IO inputs are switched on.
+                mqttCfg.ioInNum = new byte[8] { 1, 1, 1, 1, 1, 1, 1, 1 };
+                mqttCfg.iPostFullEn = 1; //回传大图
+                mqttCfg.iPostCloseupEn = 0; //回传小图
+                mqttCfg.iPostUart1DataEn = 1; //回传串口1数据
+                mqttCfg.iPostUart2DataEn = 1; //回传串口2数据
+                mqttCfg.aucParkId = Utils.TruncateString("landeza", 64);
+                mqttCfg.iAuthEn = 1;
+                mqttCfg.iTimeOut = 3;
+                mqttCfg.acDomain = Utils.TruncateString(mqttConfig.cameraMqtt, 128);
+                mqttCfg.iPort = Convert.ToInt32(mqttConfig.cameraMqttPort);
+                mqttCfg.acUserName = Utils.TruncateString(mqttConfig.userName, 64);
+                mqttCfg.acPassword = Utils.TruncateString(mqttConfig.password,64);
+                mqttCfg.iOssEn = 1;
+                mqttCfg.iQos = 0;
+                mqttCfg.iPicUploadType = 0;
+                mqttCfg.iOssServerOpt = 0;
+                mqttCfg.iOssTimeOut = 5;
 
-            // Key and secret go in as UTF-8 bytes in fixed 64-byte arrays. Longer values are cut
-            // at 64 bytes and shorter ones are zero-padded.
-            mqttCfg.acAccessKey = new byte[64]; 
-            mqttCfg.acAccessSecret = new byte[64]; 
-            
-            Array.Copy(accessKey, mqttCfg.acAccessKey, Math.Min(accessKey.Length, mqttCfg.acAccessKey.Length));
-            Array.Copy(accessSecret, mqttCfg.acAccessSecret, Math.Min(accessSecret.Length, mqttCfg.acAccessSecret.Length));
+                // Joins bucket and address with a dot, so "pics" and "store.local" give
+                // "pics.store.local". The result is cut to 128.
+                mqttCfg.aucOssDomain = Utils.TruncateString(oss.OssBucket + "." + oss.OssAddress, 128);
+                byte[] accessKey = Encoding.UTF8.GetBytes(oss.OssAccessKey);
+                byte[] accessSecret = Encoding.UTF8.GetBytes(oss.OssSecretKey);
 
-            //设置Mqtt配置
-            success = HxClientSdk.ICE_IPCSDK_SetMqttCfg(result, ref mqttCfg);
-            Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 1 ? "成功" : "失败")}");
-            // 关闭相机
-            CloseClient(result);
+                // Key and secret go in as UTF-8 bytes in fixed 64-byte arrays. Longer values are cut
+                // at 64 bytes and shorter ones are zero-padded.
+                mqttCfg.acAccessKey = new byte[64]; 
+                mqttCfg.acAccessSecret = new byte[64]; 
 
-            return true;
+                Array.Copy(accessKey, mqttCfg.acAccessKey, Math.Min(accessKey.Length, mqttCfg.acAccessKey.Length));
+                Array.Copy(accessSecret, mqttCfg.acAccessSecret, Math.Min(accessSecret.Length, mqttCfg.acAccessSecret.Length));
+
+                //设置Mqtt配置
+                success = HxClientSdk.ICE_IPCSDK_SetMqttCfg(result, ref mqttCfg);
+                Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 1 ? "成功" : "失败")}");
+                return success == 1;
+            }
+            finally
+            {
+                // 关闭相机
+                CloseClient(result);
+            }
         }
 
         public DeviceTypeEnum GetDeviceTypeEnum()

@@ -25,7 +25,7 @@ namespace AlroRo.DeviceSDK.QYDevice
         }
         /// <summary>
         /// Registers the camera by address, then connects on the given port. Returns -1 when either
-        /// step fails.
+        /// step fails; a camera that does not connect is deleted again.
         /// </summary>
         private int OpenClient(string ip, UInt16 nPort, string userName = "admin", string pwd = "admin")
         {
@@ -37,6 +37,7 @@ namespace AlroRo.DeviceSDK.QYDevice
                 {
                     return pttr;
                 }
+                QYClientDK.Net_DelCamera(pttr);
             }
 
             return -1;
@@ -44,7 +45,6 @@ namespace AlroRo.DeviceSDK.QYDevice
         private int CloseClient(int pttr)
         {
 
-            QYClientDK.Net_DelCamera(pttr);
             return QYClientDK.Net_DelCamera(pttr);
         }
 
@@ -111,8 +111,8 @@ namespace AlroRo.DeviceSDK.QYDevice
 
         /// <summary>
         /// Writes platform, cloud-push and image-quality settings in that order. Each is a query,
-        /// edit and write-back, so fields not set here keep the camera's values. Returns false only
-        /// when the connection fails.
+        /// edit and write-back, so fields not set here keep the camera's values. Returns false when
+        /// the connection or the platform write fails.
         /// </summary>
         public bool SetDeviceConfig(DeviceInfo info, MqttConfigDada mqttConfig)
         {
@@ -124,75 +124,84 @@ namespace AlroRo.DeviceSDK.QYDevice
                 return false;
             }
 
-            var mqtt = ConfigHelp.Mqtt;
-            //获取mqtt配置
-            var mqttCfg = new QYClientDK.T_DevPlatform();
-            int success = QYClientDK.Net_QueryDevPlatform(result, ref mqttCfg);
-            
-            
-            Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
+            try
+            {
+                var mqtt = ConfigHelp.Mqtt;
+                //获取mqtt配置
+                var mqttCfg = new QYClientDK.T_DevPlatform();
+                int success = QYClientDK.Net_QueryDevPlatform(result, ref mqttCfg);
 
-            mqttCfg.ucEnable = 1;
-            mqttCfg.ucWorkMode = 5;
-            mqttCfg.ucCamidType = 1;
-            mqttCfg.ucIoEnable = 1;
-            mqttCfg.ucIoType1 = 1;
-            mqttCfg.ucIoType2 = 2;
-            mqttCfg.park_id = Utils.TruncateString("landeza", 64);
-            mqttCfg.product_key = Utils.TruncateString("device", 21);
-            mqttCfg.product_secret = Utils.TruncateString("", 65);
-            // device_name and client_id are both the serial, cut to 33 and 128.
-            mqttCfg.device_name = Utils.TruncateString(info.serialNo, 33);
-            mqttCfg.device_secret = Utils.TruncateString("", 65);
-            mqttCfg.client_id = Utils.TruncateString(info.serialNo, 128);
-            mqttCfg.host = Utils.TruncateString(mqttConfig.cameraMqtt, 128);
-            // Throws for a non-numeric port or one above 65535. Nothing here catches it.
-            mqttCfg.port = Convert.ToUInt16(mqttConfig.cameraMqttPort);
-            mqttCfg.username = Utils.TruncateString(mqttConfig.userName, 32);
-            mqttCfg.password = Utils.TruncateString(mqttConfig.password,32);
-            mqttCfg.subtopic = Utils.TruncateString("command", 128);
-            mqttCfg.pubtopic = Utils.TruncateString("qianyi", 128);
-            mqttCfg.ucHeartEnable = 1;
-            // Cast to UInt16, so an interval of 65536 becomes 0.
-            mqttCfg.uiHeartTime = (UInt16)mqtt.HeartInterval;
-            mqttCfg.isEditWhite = (Byte)(mqtt.CheckOffline? 1 : 0);
-            mqttCfg.isAloneUpImage = 0;
-            mqttCfg.upImagePort = 8001;
-          
-          
-            //设置Mqtt配置
-             success = QYClientDK.Net_DevPlatform(result, ref mqttCfg);
-            Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 0 ? "成功" : "失败")}");
 
-            var oss = ConfigHelp.Oss;
+                Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
 
-            //获取oss配置
-            var pushCloudParam = new QYClientDK.T_PushCloudParam();
-             success = QYClientDK.Net_QueryPushCloudParam(result, ref pushCloudParam);
-            Console.WriteLine($"相机：{info.serialNo} 获取oss参数{(success == 0 ? "成功" : "失败")}");
-            pushCloudParam.pushtype = 0;
-            pushCloudParam.protype = 0;
-            pushCloudParam.fullpush = (byte)(oss.BigPicEnable? 1 : 0);
-            pushCloudParam.platepush = (byte)(oss.SmallPicEnable ? 1 : 0);
-            // Storage address and keys are blanked. Only the full and plate picture switches come
-            // from the Oss settings.
-            pushCloudParam.bucketdomain = "";
-            pushCloudParam.accesskeyid = "";
-            pushCloudParam.accesskeysecret = "";
-            pushCloudParam.QiNiuYunBucket = "";
-            // The reserved area is replaced with 480 zero bytes.
-            pushCloudParam.uaReserved = new byte[480];
-            success = QYClientDK.Net_PushCloudParam(result, ref pushCloudParam);
-            Console.WriteLine($"相机：{info.serialNo} 设置oss参数{(success == 0 ? "成功" : "失败")}");
+                mqttCfg.ucEnable = 1;
+                mqttCfg.ucWorkMode = 5;
+                mqttCfg.ucCamidType = 1;
+                mqttCfg.ucIoEnable = 1;
+                mqttCfg.ucIoType1 = 1;
+                mqttCfg.ucIoType2 = 2;
+                mqttCfg.park_id = Utils.TruncateString("landeza", 64);
+                mqttCfg.product_key = Utils.TruncateString("device", 21);
+                mqttCfg.product_secret = Utils.TruncateString("", 65);
+                // device_name and client_id are both the serial, cut to 33 and 128.
+                mqttCfg.device_name = Utils.TruncateString(info.serialNo, 33);
+                mqttCfg.device_secret = Utils.TruncateString("", 65);
+                mqttCfg.client_id = Utils.TruncateString(info.serialNo, 128);
+                mqttCfg.host = Utils.TruncateString(mqttConfig.cameraMqtt, 128);
+                // Throws for a non-numeric port or one above 65535; the camera is still closed below.
+                mqttCfg.port = Convert.ToUInt16(mqttConfig.cameraMqttPort);
+                mqttCfg.username = Utils.TruncateString(mqttConfig.userName, 32);
+                mqttCfg.password = Utils.TruncateString(mqttConfig.password,32);
+                mqttCfg.subtopic = Utils.TruncateString("command", 128);
+                mqttCfg.pubtopic = Utils.TruncateString("qianyi", 128);
+                mqttCfg.ucHeartEnable = 1;
+                // Cast to UInt16, so an interval of 65536 becomes 0.
+                mqttCfg.uiHeartTime = (UInt16)mqtt.HeartInterval;
+                mqttCfg.isEditWhite = (Byte)(mqtt.CheckOffline? 1 : 0);
+                mqttCfg.isAloneUpImage = 0;
+                mqttCfg.upImagePort = 8001;
 
-            QYClientDK.T_ImageCodec imageCodec = new QYClientDK.T_ImageCodec();
-            success = QYClientDK.Net_QueryImageQualitySetup(result, ref imageCodec);
-            imageCodec.ucFmt = 2;
-            imageCodec.ucQuality = 60;
-            success = QYClientDK.Net_ImageQualitySetup(result, ref imageCodec);
 
-            // 关闭
-            CloseClient(result);
+                //设置Mqtt配置
+                 success = QYClientDK.Net_DevPlatform(result, ref mqttCfg);
+                Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 0 ? "成功" : "失败")}");
+                if (success != 0)
+                {
+                    return false;
+                }
+
+                var oss = ConfigHelp.Oss;
+
+                //获取oss配置
+                var pushCloudParam = new QYClientDK.T_PushCloudParam();
+                 success = QYClientDK.Net_QueryPushCloudParam(result, ref pushCloudParam);
+                Console.WriteLine($"相机：{info.serialNo} 获取oss参数{(success == 0 ? "成功" : "失败")}");
+                pushCloudParam.pushtype = 0;
+                pushCloudParam.protype = 0;
+                pushCloudParam.fullpush = (byte)(oss.BigPicEnable? 1 : 0);
+                pushCloudParam.platepush = (byte)(oss.SmallPicEnable ? 1 : 0);
+                // Storage address and keys are blanked. Only the full and plate picture switches come
+                // from the Oss settings.
+                pushCloudParam.bucketdomain = "";
+                pushCloudParam.accesskeyid = "";
+                pushCloudParam.accesskeysecret = "";
+                pushCloudParam.QiNiuYunBucket = "";
+                // The reserved area is replaced with 480 zero bytes.
+                pushCloudParam.uaReserved = new byte[480];
+                success = QYClientDK.Net_PushCloudParam(result, ref pushCloudParam);
+                Console.WriteLine($"相机：{info.serialNo} 设置oss参数{(success == 0 ? "成功" : "失败")}");
+
+                QYClientDK.T_ImageCodec imageCodec = new QYClientDK.T_ImageCodec();
+                success = QYClientDK.Net_QueryImageQualitySetup(result, ref imageCodec);
+                imageCodec.ucFmt = 2;
+                imageCodec.ucQuality = 60;
+                success = QYClientDK.Net_ImageQualitySetup(result, ref imageCodec);
+            }
+            finally
+            {
+                // 关闭
+                CloseClient(result);
+            }
 
             return true;
         }

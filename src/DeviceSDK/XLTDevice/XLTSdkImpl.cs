@@ -75,37 +75,56 @@ namespace AlroRo.DeviceSDK.XLTDevice
         {
             // Opens by address only; the port from discovery is not passed.
             IntPtr hd = XltLPRSDK.HVAPI_OpenEx(info.ip,null);
+            if (hd == IntPtr.Zero)
+            {
+                return false;
+            }
+            try
+            {
+                bool res = true;
 
-            bool res = true;
+                int pInCfgBufSize = 1024 * 1024;
+                byte[] pInCfgBuf = new byte[pInCfgBufSize];
+                int pInCfgLen = 0;
+                int parseRet = XltLPRSDK.HVAPI_GetParamEx(hd, pInCfgBuf, pInCfgBufSize, out pInCfgLen);
+                if (parseRet != 0)
+                {
+                    return false;
+                }
 
-            int pInCfgBufSize = 1024 * 1024;
-            byte[] pInCfgBuf = new byte[pInCfgBufSize];
-            int pInCfgLen = 0;
-            int parseRet = XltLPRSDK.HVAPI_GetParamEx(hd, pInCfgBuf, pInCfgBufSize, out pInCfgLen);
+                // The parameter block is GB2312 text. Only the pInCfgLen bytes the SDK reports are
+                // decoded, and the same encoding is used to write it back.
+                string xmlStr = System.Text.Encoding.GetEncoding("GB2312").GetString(pInCfgBuf, 0, pInCfgLen).Trim('\0');
+                CameraConfigModifierXmlDoc modifier = new CameraConfigModifierXmlDoc(xmlStr);
 
-            // The parameter block is GB2312 text. Only the pInCfgLen bytes the SDK reports are
-            // decoded, and the same encoding is used to write it back.
-            string xmlStr = System.Text.Encoding.GetEncoding("GB2312").GetString(pInCfgBuf, 0, pInCfgLen).Trim('\0');
-            CameraConfigModifierXmlDoc modifier = new CameraConfigModifierXmlDoc(xmlStr);
+                // 更新所有配置（异步下发和主动上传都使用3）
+                string uploadTopic = string.Format("upload/{0}", info.serialNo);
+                // Topics are per camera: serial AB12 gives upload/AB12 and command/AB12.
+                string subTopic = string.Format("command/{0}", info.serialNo);
+                xmlStr = modifier.UpdateAllConfigurations(
+                    3,                            // 下发主题 下发图片 主动上传主题 主动上传图片
+                    mqttConfig.cameraMqtt,        // MQTT服务器地址
+                    Convert.ToInt32(mqttConfig.cameraMqttPort),                 // MQTT端口
+                    mqttConfig.userName,                  // MQTT用户名
+                    mqttConfig.password,                 // MQTT密码
+                    30,                            // 超时时间
+                    uploadTopic,           // 上传主题
+                    subTopic           // 订阅主题
+                );
+                // A document that does not parse gives null; the camera keeps its own.
+                if (xmlStr == null)
+                {
+                    return false;
+                }
+                // The SDK reads the document up to its first NUL, so one is sent after the text.
+                parseRet = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr + "\0"));
 
-            // 更新所有配置（异步下发和主动上传都使用3）
-            string uploadTopic = string.Format("upload/{0}", info.serialNo);
-            // Topics are per camera: serial AB12 gives upload/AB12 and command/AB12.
-            string subTopic = string.Format("command/{0}", info.serialNo);
-            xmlStr = modifier.UpdateAllConfigurations(
-                3,                            // 下发主题 下发图片 主动上传主题 主动上传图片
-                mqttConfig.cameraMqtt,        // MQTT服务器地址
-                Convert.ToInt32(mqttConfig.cameraMqttPort),                 // MQTT端口
-                mqttConfig.userName,                  // MQTT用户名
-                mqttConfig.password,                 // MQTT密码
-                30,                            // 超时时间
-                uploadTopic,           // 上传主题
-                subTopic           // 订阅主题
-            );
-            // The SDK reads the document up to its first NUL, so one is sent after the text.
-            parseRet = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr + "\0"));
-
-            return true;
+                return parseRet == 0;
+            }
+            finally
+            {
+                XltLPRSDK.HVAPI_CloseEx(hd);
+            }
         }
 
         public static void UpdateMqttConfig(string xmlFilePath)

@@ -33,21 +33,21 @@ namespace AlroRo.DeviceSDK.ZSDevice
 
         /// <summary>
         /// Builds the MQTT and cloud-storage block written to the camera. The broker password and
-        /// the storage secret pass through EncryptAesB64UserInfo into 128-character buffers. Text
-        /// fields are cut to the native lengths: 128 for addresses and keys, 64 for the user name
-        /// and picture mode, and 256 for res.
+        /// the storage secret pass through EncryptAesB64UserInfo into builders of 128 characters.
+        /// Text fields are cut to the native lengths: 128 for addresses and keys, 64 for the user
+        /// name and picture mode, and 256 for res.
         /// </summary>
         private VzClientSDK.MQTT_CONFIG_PARAM getConfig(MqttConfigDada mqttConfig)
         {
             var mqtt = ConfigHelp.Mqtt;
             var oss = ConfigHelp.Oss;
-            System.Text.StringBuilder pwd = new System.Text.StringBuilder();
+            System.Text.StringBuilder pwd = new System.Text.StringBuilder(128);
             VzClientSDK.EncryptAesB64UserInfo(mqttConfig.password, pwd, 128);
 
-            System.Text.StringBuilder ossPwd = new System.Text.StringBuilder();
+            System.Text.StringBuilder ossPwd = new System.Text.StringBuilder(128);
             VzClientSDK.EncryptAesB64UserInfo(oss.OssSecretKey, ossPwd, 128);
 
-            System.Text.StringBuilder ossSecret = new System.Text.StringBuilder();
+            System.Text.StringBuilder ossSecret = new System.Text.StringBuilder(128);
             VzClientSDK.EncryptAesB64UserInfo(oss.OssSecretKey, ossSecret, 128);
 
             return new VzClientSDK.MQTT_CONFIG_PARAM
@@ -202,15 +202,25 @@ namespace AlroRo.DeviceSDK.ZSDevice
             byte[] pInBuf = new byte[pBufSize];
             string strRequestMsg = "{\"type\":\"get_device_info\"}";
             VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/systemjson.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+            CloseClient(pttr);
             string resultData = System.Text.Encoding.GetEncoding("utf-8").GetString(pInBuf).Trim('\0');
-            var obj = JsonConvert.DeserializeObject<VzDeviceInfo>(resultData);
+            // A reply that does not parse is dropped like an empty one: an exception must not
+            // leave this callback for the SDK.
+            VzDeviceInfo obj = null;
+            try
+            {
+                obj = JsonConvert.DeserializeObject<VzDeviceInfo>(resultData);
+            }
+            catch (JsonException e)
+            {
+                Console.WriteLine(e.Message);
+            }
             if (obj != null && obj.body != null && obj.body.ext_info != null)
             {
 
                 // product_ver wins, and product_type is used only when it is null. SetDeviceConfig
                 // picks its configuration path from this value.
                 info.type = obj.body.ext_info.product_ver != null ? obj.body.ext_info.product_ver : obj.body.ext_info.product_type;
-                CloseClient(pttr);
                 info.version = version;
                 if (findFunc != null)
                 {
