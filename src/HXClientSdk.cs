@@ -250,7 +250,6 @@ namespace AlroRo
         /// </summary>
         public static void CapImgToFile(IntPtr Handle, [In][MarshalAs(UnmanagedType.LPStr)] string fileName)
         {
-            byte[] imgByte = null;
             try
             {
                 UInt32 u32Len = 0;
@@ -262,28 +261,21 @@ namespace AlroRo
                 // no empty file is created.
                 if (iResult == 1 && u32Len > 0)
                 {
-                    if (u32Len > 0)
+                    // Only the first u32Len bytes are valid. For example, a 200,000-byte
+                    // picture gives a 200,000-byte file, not the full 1 MiB buffer.
+                    byte[] imgByte = new byte[u32Len];
+                    Array.Copy(pcPicData, 0, imgByte, 0, imgByte.Length);
+                    // FileMode.Create replaces an existing file of the same name.
+                    using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                    using (BinaryWriter bw = new BinaryWriter(fs))
                     {
-                        // Only the first u32Len bytes are valid. For example, a 200,000-byte
-                        // picture gives a 200,000-byte file, not the full 1 MiB buffer.
-                        imgByte = new byte[u32Len];
-                        Array.Copy(pcPicData, 0, imgByte, 0, imgByte.Length);
-                        // FileMode.Create replaces an existing file of the same name.
-                        using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
-                        using (BinaryWriter bw = new BinaryWriter(fs))
-                        {
-                            bw.Write(imgByte);
-                        }
+                        bw.Write(imgByte);
                     }
                 }
             }
             catch
             {
 
-            }
-            finally
-            {
-                imgByte = null;
             }
         }
 

@@ -30,8 +30,7 @@ namespace AlroRo.DeviceSDK.HXDevice
         /// </summary>
         private IntPtr OpenClient(string ip, UInt16 nPort, string userName = "admin", string pwd = "admin")
         {
-            IntPtr pttr = HxClientSdk.ICE_IPCSDK_OpenDevice(ip);
-            return pttr;
+            return HxClientSdk.ICE_IPCSDK_OpenDevice(ip);
         }
         private int CloseClient(IntPtr pttr)
         {
@@ -45,11 +44,10 @@ namespace AlroRo.DeviceSDK.HXDevice
         private string getRemoteSoftWareVersion(IntPtr pttr)
         {
             //获取远程服务器软件版本信息
-            ICE_CameraInfo ICE_CameraInfo = new ICE_CameraInfo();
-            UInt32 iAppMainVer = HxClientSdk.ICE_IPCSDK_GetCameraInfo(pttr, ref ICE_CameraInfo);
-            if (iAppMainVer == 1)
+            ICE_CameraInfo cameraInfo = new ICE_CameraInfo();
+            if (HxClientSdk.ICE_IPCSDK_GetCameraInfo(pttr, ref cameraInfo) == 1)
             {
-                return ICE_CameraInfo.szAppTime;
+                return cameraInfo.szAppTime;
             }
             return "";
         }
@@ -95,7 +93,6 @@ namespace AlroRo.DeviceSDK.HXDevice
 
             // A connection is opened per device only to read the version, then closed.
             IntPtr pttr = OpenClient(ip, 80);
-            bool result = true;
 
             info.version = getRemoteSoftWareVersion(pttr);
             CloseClient(pttr);

@@ -32,8 +32,7 @@ namespace AlroRo.DeviceSDK.QYDevice
             int pttr = QYClientDK.Net_AddCamera(ip);
             if (pttr != -1)
             {
-                int conect = QYClientDK.Net_ConnCamera(pttr, nPort, 10);
-                if (conect == 0)
+                if (QYClientDK.Net_ConnCamera(pttr, nPort, 10) == 0)
                 {
                     return pttr;
                 }

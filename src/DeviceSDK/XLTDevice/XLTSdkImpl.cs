@@ -81,8 +81,6 @@ namespace AlroRo.DeviceSDK.XLTDevice
             }
             try
             {
-                bool res = true;
-
                 int pInCfgBufSize = 1024 * 1024;
                 byte[] pInCfgBuf = new byte[pInCfgBufSize];
                 int pInCfgLen = 0;

@@ -183,7 +183,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
             string serialNo = Utils.Int32ToHexString(SH) + "-" + Utils.Int32ToHexString(SL);
             DeviceInfo info = new DeviceInfo
             {
-                ip = pStrIPAddr.ToString(),
+                ip = pStrIPAddr,
                 port = usPort1,
                 serialNo = serialNo
             };
@@ -193,7 +193,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
                 return;
             }
 
-            int pttr = OpenClient(pStrIPAddr.ToString(), usPort1);
+            int pttr = OpenClient(pStrIPAddr, usPort1);
             string version = getRemoteSoftWareVersion(pttr);
 
             // Only the first 10 KB are offered to the SDK. The rest stays zero and is trimmed off
@@ -259,25 +259,25 @@ namespace AlroRo.DeviceSDK.ZSDevice
                 byte[] pInBuf = new byte[pBufSize];
 
                 string strRequestMsg = "{\"type\":\"set_alg_prm\",\"module\":\"ALG_REQUEST_MESSAGE\",\"body\":{\"rule_chn\":65535,\"alg_chn\":0,\"param\":{\"result_prm\":{\"image_resolution\":8,\"image_quality\":90}}}}";
-                int nParseRet = VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置图片大小：" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 // Each request gets a fresh zeroed buffer, so one reply is not read with leftovers
                 // of the previous one.
                 pInBuf = new byte[pBufSize];
                 strRequestMsg = "{\"type\":\"set_trigger_mode\",\"module\":\"ALG_REQUEST_MESSAGE\",\"rule_chn\":65535,\"body\":{ \"trigger_mode\":1}}";
-                nParseRet = VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置识别类型：" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 strRequestMsg = HttpConfigGenerator.getHttpConfig("BUS_SCHEME_REQUEST", "127.0.0.1");
                 pInBuf = new byte[pBufSize];
-                nParseRet = VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置http参数:" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
 
                 pInBuf = new byte[pBufSize];
                 strRequestMsg = HttpConfigGenerator.getHttpConfig("HTTPSENDER_MSG_FOR_CONFIG_ALL", "127.0.0.1");
-                nParseRet = VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置http参数:" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 // Any upper-cased type containing a C takes the MQTT path, ahead of the package
@@ -285,12 +285,10 @@ namespace AlroRo.DeviceSDK.ZSDevice
                 if (info.type.ToUpper().Contains("C"))
                 {
                     getCameraMqttTopicList(pttr, 0, ref cameraMqttTopicList);
-                    var d1 = setCameraMqttParam(pttr, 0, pMqttConfig);
-                    if (d1 == 0)
+                    if (setCameraMqttParam(pttr, 0, pMqttConfig) == 0)
                     {
                         //获取mqtt主题列表
-                        var d2 = getCameraMqttTopicList(pttr, 0, ref cameraMqttTopicList);
-                        if (d2 == 0)
+                        if (getCameraMqttTopicList(pttr, 0, ref cameraMqttTopicList) == 0)
                         {
                             // Topics whose short name has no configured entry keep the camera's
                             // own pub, sub and enable values.
@@ -306,8 +304,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
                                         cameraMqttTopicList.items[i].enable = ConfigHelp.GetTopicByShortName(cameraMqttTopicList.items[i].short_name).Enable ? 1 : 0;
                                     }
                                 }
-                                var d3 = setCameraMqttTopicList(pttr, 0, cameraMqttTopicList);
-                                if (d3 == 0)
+                                if (setCameraMqttTopicList(pttr, 0, cameraMqttTopicList) == 0)
                                 {
                                     return true;
                                 }
@@ -324,7 +321,6 @@ namespace AlroRo.DeviceSDK.ZSDevice
                     string currentPath = Path.GetDirectoryName(
                           System.Reflection.Assembly.GetEntryAssembly().Location
                       );
-                    VzR.FilePacker filePacker = new VzR.FilePacker();
                     // The first match wins, so a type containing both RM and R5D uses the RM
                     // folder. A type matching none returns false before anything is written or
                     // uploaded.
