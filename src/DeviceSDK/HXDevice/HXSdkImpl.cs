@@ -32,20 +32,20 @@ namespace AlroRo.DeviceSDK.HXDevice
         {
             return HxClientSdk.ICE_IPCSDK_OpenDevice(ip);
         }
-        private int CloseClient(IntPtr pttr)
+        private int CloseClient(IntPtr handle)
         {
-            HxClientSdk.ICE_IPCSDK_Close(pttr);
+            HxClientSdk.ICE_IPCSDK_Close(handle);
             return 1;
         }
         /// <summary>
         /// A return of 1 counts as success. The version shown is the camera's szAppTime, or an
         /// empty string otherwise.
         /// </summary>
-        private string getRemoteSoftWareVersion(IntPtr pttr)
+        private string getRemoteSoftWareVersion(IntPtr handle)
         {
             //获取远程服务器软件版本信息
             ICE_CameraInfo cameraInfo = new ICE_CameraInfo();
-            if (HxClientSdk.ICE_IPCSDK_GetCameraInfo(pttr, ref cameraInfo) == 1)
+            if (HxClientSdk.ICE_IPCSDK_GetCameraInfo(handle, ref cameraInfo) == 1)
             {
                 return cameraInfo.szAppTime;
             }
@@ -92,10 +92,10 @@ namespace AlroRo.DeviceSDK.HXDevice
             info.type = "华夏";
 
             // A connection is opened per device only to read the version, then closed.
-            IntPtr pttr = OpenClient(ip, 80);
+            IntPtr handle = OpenClient(ip, 80);
 
-            info.version = getRemoteSoftWareVersion(pttr);
-            CloseClient(pttr);
+            info.version = getRemoteSoftWareVersion(handle);
+            CloseClient(handle);
             if (findFunc != null)
             {
                 findFunc(info);
@@ -122,9 +122,9 @@ namespace AlroRo.DeviceSDK.HXDevice
         public bool SetDeviceConfig(DeviceInfo info, MqttConfigDada mqttConfig)
         {
 
-            IntPtr result = OpenClient(info.ip, 80);
-            Console.WriteLine($"相机：{info.serialNo} 连接{(result!= IntPtr.Zero ? "成功" : "失败")}");
-            if (result == IntPtr.Zero)
+            IntPtr handle = OpenClient(info.ip, 80);
+            Console.WriteLine($"相机：{info.serialNo} 连接{(handle!= IntPtr.Zero ? "成功" : "失败")}");
+            if (handle == IntPtr.Zero)
             {
                 return false;
             }
@@ -136,7 +136,7 @@ namespace AlroRo.DeviceSDK.HXDevice
                 //获取mqtt配置
                 var mqttCfg = new HxClientSdk.T_MqttCfgParam();
                 // Success is 1 here and for the set call below.
-                uint success = HxClientSdk.ICE_IPCSDK_GetMqttCfg(result, ref mqttCfg);
+                uint success = HxClientSdk.ICE_IPCSDK_GetMqttCfg(handle, ref mqttCfg);
 
 
                 Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
@@ -188,14 +188,14 @@ namespace AlroRo.DeviceSDK.HXDevice
                 Array.Copy(accessSecret, mqttCfg.acAccessSecret, Math.Min(accessSecret.Length, mqttCfg.acAccessSecret.Length));
 
                 //设置Mqtt配置
-                success = HxClientSdk.ICE_IPCSDK_SetMqttCfg(result, ref mqttCfg);
+                success = HxClientSdk.ICE_IPCSDK_SetMqttCfg(handle, ref mqttCfg);
                 Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 1 ? "成功" : "失败")}");
                 return success == 1;
             }
             finally
             {
                 // 关闭相机
-                CloseClient(result);
+                CloseClient(handle);
             }
         }
 

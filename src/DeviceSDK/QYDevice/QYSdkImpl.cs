@@ -29,22 +29,22 @@ namespace AlroRo.DeviceSDK.QYDevice
         /// </summary>
         private int OpenClient(string ip, UInt16 nPort, string userName = "admin", string pwd = "admin")
         {
-            int pttr = QYClientDK.Net_AddCamera(ip);
-            if (pttr != -1)
+            int handle = QYClientDK.Net_AddCamera(ip);
+            if (handle != -1)
             {
-                if (QYClientDK.Net_ConnCamera(pttr, nPort, 10) == 0)
+                if (QYClientDK.Net_ConnCamera(handle, nPort, 10) == 0)
                 {
-                    return pttr;
+                    return handle;
                 }
-                QYClientDK.Net_DelCamera(pttr);
+                QYClientDK.Net_DelCamera(handle);
             }
 
             return -1;
         }
-        private int CloseClient(int pttr)
+        private int CloseClient(int handle)
         {
 
-            return QYClientDK.Net_DelCamera(pttr);
+            return QYClientDK.Net_DelCamera(handle);
         }
 
         /// <summary>
@@ -115,10 +115,10 @@ namespace AlroRo.DeviceSDK.QYDevice
         /// </summary>
         public bool SetDeviceConfig(DeviceInfo info, MqttConfigDada mqttConfig)
         {
-            int result =OpenClient(info.ip, 30000);
-            Console.WriteLine($"相机：{info.serialNo} 连接{(result != -1 ? "成功" : "失败")}");
+            int handle =OpenClient(info.ip, 30000);
+            Console.WriteLine($"相机：{info.serialNo} 连接{(handle != -1 ? "成功" : "失败")}");
 
-            if (result == -1)
+            if (handle == -1)
             {
                 return false;
             }
@@ -128,7 +128,7 @@ namespace AlroRo.DeviceSDK.QYDevice
                 var mqtt = ConfigHelp.Mqtt;
                 //获取mqtt配置
                 var mqttCfg = new QYClientDK.T_DevPlatform();
-                int success = QYClientDK.Net_QueryDevPlatform(result, ref mqttCfg);
+                int success = QYClientDK.Net_QueryDevPlatform(handle, ref mqttCfg);
 
 
                 Console.WriteLine($"相机：{info.serialNo} 获取mqtt参数{(success == 1 ? "成功" : "失败")}");
@@ -162,7 +162,7 @@ namespace AlroRo.DeviceSDK.QYDevice
 
 
                 //设置Mqtt配置
-                 success = QYClientDK.Net_DevPlatform(result, ref mqttCfg);
+                 success = QYClientDK.Net_DevPlatform(handle, ref mqttCfg);
                 Console.WriteLine($"相机：{info.serialNo} 设置mqtt参数{(success == 0 ? "成功" : "失败")}");
                 if (success != 0)
                 {
@@ -173,7 +173,7 @@ namespace AlroRo.DeviceSDK.QYDevice
 
                 //获取oss配置
                 var pushCloudParam = new QYClientDK.T_PushCloudParam();
-                 success = QYClientDK.Net_QueryPushCloudParam(result, ref pushCloudParam);
+                 success = QYClientDK.Net_QueryPushCloudParam(handle, ref pushCloudParam);
                 Console.WriteLine($"相机：{info.serialNo} 获取oss参数{(success == 0 ? "成功" : "失败")}");
                 pushCloudParam.pushtype = 0;
                 pushCloudParam.protype = 0;
@@ -187,19 +187,19 @@ namespace AlroRo.DeviceSDK.QYDevice
                 pushCloudParam.QiNiuYunBucket = "";
                 // The reserved area is replaced with 480 zero bytes.
                 pushCloudParam.uaReserved = new byte[480];
-                success = QYClientDK.Net_PushCloudParam(result, ref pushCloudParam);
+                success = QYClientDK.Net_PushCloudParam(handle, ref pushCloudParam);
                 Console.WriteLine($"相机：{info.serialNo} 设置oss参数{(success == 0 ? "成功" : "失败")}");
 
                 QYClientDK.T_ImageCodec imageCodec = new QYClientDK.T_ImageCodec();
-                success = QYClientDK.Net_QueryImageQualitySetup(result, ref imageCodec);
+                success = QYClientDK.Net_QueryImageQualitySetup(handle, ref imageCodec);
                 imageCodec.ucFmt = 2;
                 imageCodec.ucQuality = 60;
-                success = QYClientDK.Net_ImageQualitySetup(result, ref imageCodec);
+                success = QYClientDK.Net_ImageQualitySetup(handle, ref imageCodec);
             }
             finally
             {
                 // 关闭
-                CloseClient(result);
+                CloseClient(handle);
             }
 
             return true;

@@ -87,9 +87,9 @@ namespace AlroRo.DeviceSDK.ZSDevice
             return VzClientSDK.VzLPRClient_Open(ip, nPort, userName, pwd);
         }
 
-        private int CloseClient(int pttr)
+        private int CloseClient(int handle)
         {
-            return VzClientSDK.VzLPRClient_Close(pttr);
+            return VzClientSDK.VzLPRClient_Close(handle);
         }
         /// <summary>
         /// The SDK fills an unmanaged buffer sized to the managed struct. The struct is copied out
@@ -138,11 +138,11 @@ namespace AlroRo.DeviceSDK.ZSDevice
             Marshal.FreeHGlobal(outputPtr);
             return re;
         }
-        private string getRemoteSoftWareVersion(int pttr)
+        private string getRemoteSoftWareVersion(int handle)
         {
             //获取远程服务器软件版本信息
             int iAppMainVer = 0, iAppSubVer = 0, iAppTime = 0, iAppSeqVer = 0;
-            int ret = VzClientSDK.VzLPRClient_GetRemoteSoftWareVersion(pttr, ref iAppMainVer, ref iAppSubVer, ref iAppTime, ref iAppSeqVer);
+            int ret = VzClientSDK.VzLPRClient_GetRemoteSoftWareVersion(handle, ref iAppMainVer, ref iAppSubVer, ref iAppTime, ref iAppSeqVer);
             if (ret == 0)
             {
                 return $"{iAppMainVer}.{iAppSubVer}.{iAppTime}.{iAppSeqVer}";
@@ -193,16 +193,16 @@ namespace AlroRo.DeviceSDK.ZSDevice
                 return;
             }
 
-            int pttr = OpenClient(pStrIPAddr, usPort1);
-            string version = getRemoteSoftWareVersion(pttr);
+            int handle = OpenClient(pStrIPAddr, usPort1);
+            string version = getRemoteSoftWareVersion(handle);
 
             // Only the first 10 KB are offered to the SDK. The rest stays zero and is trimmed off
             // as NUL below.
             int pBufSize = 1024 * 1024;
             byte[] pInBuf = new byte[pBufSize];
             string strRequestMsg = "{\"type\":\"get_device_info\"}";
-            VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/systemjson.php", strRequestMsg, pInBuf, 1024 * 10, 0);
-            CloseClient(pttr);
+            VzClientSDK.VzLPRClient_HttpTransSend(handle, "/systemjson.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+            CloseClient(handle);
             string resultData = System.Text.Encoding.GetEncoding("utf-8").GetString(pInBuf).Trim('\0');
             // A reply that does not parse is dropped like an empty one: an exception must not
             // leave this callback for the SDK.
@@ -251,44 +251,44 @@ namespace AlroRo.DeviceSDK.ZSDevice
             VzClientSDK.MQTT_TOPIC_LIST cameraMqttTopicList = new VzClientSDK.MQTT_TOPIC_LIST();
 
             // Port 80 is used regardless of the port seen during search.
-            int pttr = OpenClient(info.ip, 80);
+            int handle = OpenClient(info.ip, 80);
             try
             {
-                Console.WriteLine($"相机：{info.serialNo} 连接{(pttr != 0 ? "成功" : "失败")}");
+                Console.WriteLine($"相机：{info.serialNo} 连接{(handle != 0 ? "成功" : "失败")}");
                 int pBufSize = 1024 * 1024;
                 byte[] pInBuf = new byte[pBufSize];
 
                 string strRequestMsg = "{\"type\":\"set_alg_prm\",\"module\":\"ALG_REQUEST_MESSAGE\",\"body\":{\"rule_chn\":65535,\"alg_chn\":0,\"param\":{\"result_prm\":{\"image_resolution\":8,\"image_quality\":90}}}}";
-                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(handle, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置图片大小：" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 // Each request gets a fresh zeroed buffer, so one reply is not read with leftovers
                 // of the previous one.
                 pInBuf = new byte[pBufSize];
                 strRequestMsg = "{\"type\":\"set_trigger_mode\",\"module\":\"ALG_REQUEST_MESSAGE\",\"rule_chn\":65535,\"body\":{ \"trigger_mode\":1}}";
-                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(handle, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置识别类型：" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 strRequestMsg = HttpConfigGenerator.getHttpConfig("BUS_SCHEME_REQUEST", "127.0.0.1");
                 pInBuf = new byte[pBufSize];
-                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(handle, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置http参数:" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
 
                 pInBuf = new byte[pBufSize];
                 strRequestMsg = HttpConfigGenerator.getHttpConfig("HTTPSENDER_MSG_FOR_CONFIG_ALL", "127.0.0.1");
-                VzClientSDK.VzLPRClient_HttpTransSend(pttr, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
+                VzClientSDK.VzLPRClient_HttpTransSend(handle, "/request.php", strRequestMsg, pInBuf, 1024 * 10, 0);
                 Console.WriteLine("设置http参数:" + System.Text.Encoding.Default.GetString(pInBuf).Replace("\0", "").Trim());
 
                 // Any upper-cased type containing a C takes the MQTT path, ahead of the package
                 // checks below. A null type throws here, is caught, and the method gives false.
                 if (info.type.ToUpper().Contains("C"))
                 {
-                    getCameraMqttTopicList(pttr, 0, ref cameraMqttTopicList);
-                    if (setCameraMqttParam(pttr, 0, pMqttConfig) == 0)
+                    getCameraMqttTopicList(handle, 0, ref cameraMqttTopicList);
+                    if (setCameraMqttParam(handle, 0, pMqttConfig) == 0)
                     {
                         //获取mqtt主题列表
-                        if (getCameraMqttTopicList(pttr, 0, ref cameraMqttTopicList) == 0)
+                        if (getCameraMqttTopicList(handle, 0, ref cameraMqttTopicList) == 0)
                         {
                             // Topics whose short name has no configured entry keep the camera's
                             // own pub, sub and enable values.
@@ -304,7 +304,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
                                         cameraMqttTopicList.items[i].enable = ConfigHelp.GetTopicByShortName(cameraMqttTopicList.items[i].short_name).Enable ? 1 : 0;
                                     }
                                 }
-                                if (setCameraMqttTopicList(pttr, 0, cameraMqttTopicList) == 0)
+                                if (setCameraMqttTopicList(handle, 0, cameraMqttTopicList) == 0)
                                 {
                                     return true;
                                 }
@@ -313,7 +313,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
                     }
                     // Reached only when a read or write failed or the topic list was empty. The
                     // method then returns false.
-                    VzClientSDK.VzLPRClient_SetOutputImageSize(pttr, 5, 60);
+                    VzClientSDK.VzLPRClient_SetOutputImageSize(handle, 5, 60);
                 }
                 else
                 {
@@ -367,10 +367,10 @@ namespace AlroRo.DeviceSDK.ZSDevice
                     // whole folder goes to the remote root.
                     VzR.FtpUploader uploader = new VzR.FtpUploader(info.ip, "admin", "123456", 21);
                     string remoteBasePath = "/";
-                    bool success = uploader.UploadDirectory(pttr, currentPath, remoteBasePath);
+                    bool success = uploader.UploadDirectory(handle, currentPath, remoteBasePath);
 
                     // 重启相机
-                    VzClientSDK.VzLPRClient_RebootDVR(pttr);
+                    VzClientSDK.VzLPRClient_RebootDVR(handle);
 
                     // The reboot is sent whatever the upload result. The value returned reflects
                     // only the upload.
@@ -384,7 +384,7 @@ namespace AlroRo.DeviceSDK.ZSDevice
             finally
             {
                 // Runs on every path, including the returns inside the try.
-                CloseClient(pttr);
+                CloseClient(handle);
             }
 
             return false;
