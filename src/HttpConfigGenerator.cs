@@ -6,10 +6,10 @@ namespace AlroRo
     public class HttpConfigGenerator
     {
         /// <summary>
-        /// Builds the set_http_cfg JSON for one camera module, pointing its HTTP push at cloudDoman
+        /// Builds the set_http_cfg JSON for one camera module, pointing its HTTP push at cloudDomain
         /// on port 80 with SSL off and every push channel disabled.
         /// </summary>
-        public static string getHttpConfig(string module, string cloudDoman)
+        public static string getHttpConfig(string module, string cloudDomain)
         {
             var root = new Root()
             {
@@ -21,7 +21,7 @@ namespace AlroRo
                 {
                     centerserver = new Centerserver()
                     {
-                        hostname = System.Convert.ToBase64String(Encoding.Default.GetBytes(cloudDoman)),
+                        hostname = System.Convert.ToBase64String(Encoding.Default.GetBytes(cloudDomain)),
                         port = 80,
                         enable_ssl = 0,
                         ssl_port = 443,

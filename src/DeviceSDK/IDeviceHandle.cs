@@ -14,7 +14,7 @@ namespace AlroRo.DeviceSDK
         /// </summary>
         bool InitSdk();
         //搜索设备
-        bool FindDevice(addDeviceInfo fuc);
+        bool FindDevice(addDeviceInfo func);
         //停止搜索设备
         bool StopFind();
         //设置设备参数

@@ -56,9 +56,9 @@ namespace AlroRo.DeviceSDK.HXDevice
         /// CRLF line: serial first, address second, separated by spaces. Lines with fewer than two
         /// fields are skipped, and the search reports started even when nothing is found.
         /// </summary>
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
-            findFunc = fuc;
+            findFunc = func;
             StringBuilder pwDevFrameBuf = new StringBuilder(4096);
             HxClientSdk.ICE_IPCSDK_SearchDev(pwDevFrameBuf);
             string result = pwDevFrameBuf.ToString();

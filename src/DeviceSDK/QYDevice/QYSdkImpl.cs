@@ -51,14 +51,14 @@ namespace AlroRo.DeviceSDK.QYDevice
         /// 开始搜索设备
         /// </summary>
         /// <returns></returns>
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
             //已回调方式返回搜索结果
             if (find_DeviceCB == null)
             {
                 // Only the first callback is kept, and the delegate field keeps the native
                 // callback target reachable.
-                findFunc = fuc;
+                findFunc = func;
                 find_DeviceCB = new QYClientDK.FNetFindDeviceCallback(FNetFindDeviceCallback);   //为调用CallBack方式函数创建委托对象
             }
             //启动设备搜索

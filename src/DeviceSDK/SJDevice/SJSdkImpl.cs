@@ -6,7 +6,7 @@ namespace AlroRo.DeviceSDK.SJDevice
     /// </summary>
     internal class SJSdkImpl : IDeviceHandle
     {
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
             return false;
         }

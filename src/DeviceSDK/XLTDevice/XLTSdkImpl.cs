@@ -16,12 +16,12 @@ namespace AlroRo.DeviceSDK.XLTDevice
         public IntPtr hwndMain;
         private addDeviceInfo findFunc;
         #endregion
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
             // Only the first callback given is kept.
             if (findFunc == null)
             {
-                findFunc = fuc;
+                findFunc = func;
             }
             // Searches for up to 200 devices. nCount goes in as the array size and comes back as
             // the number found.

@@ -154,14 +154,14 @@ namespace AlroRo.DeviceSDK.ZSDevice
         /// 开始搜索设备
         /// </summary>
         /// <returns></returns>
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
             //已回调方式返回搜索结果
             if (find_DeviceCB == null)
             {
                 // Only the first callback is kept. Later calls reuse the existing delegate and
-                // ignore fuc.
-                findFunc = fuc;
+                // ignore func.
+                findFunc = func;
                 find_DeviceCB = new VzClientSDK.VZLPRC_FIND_DEVICE_CALLBACK_EX(FIND_DEVICE_CALLBACK_EX);   //为调用CallBack方式函数创建委托对象
             }
             //启动设备搜索

@@ -13,7 +13,7 @@ namespace AlroRo.DeviceSDK.lmp
         /// Every operation of this handle returns false or does nothing, so no device of this type
         /// is found or configured.
         /// </summary>
-        public bool FindDevice(addDeviceInfo fuc)
+        public bool FindDevice(addDeviceInfo func)
         {
             return false;
         }
