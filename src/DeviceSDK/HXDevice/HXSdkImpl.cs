@@ -1,9 +1,5 @@
 using System;
-using System.Linq;
-using System.Net.WebSockets;
 using System.Text;
-using AlroRo.DeviceSDK;
-using AlroRo.DeviceSDK.XLTDevice;
 namespace AlroRo.DeviceSDK.HXDevice
 {
     /// <summary>

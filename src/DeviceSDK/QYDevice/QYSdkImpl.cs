@@ -1,4 +1,3 @@
-using AlroRo.DeviceSDK;
 using System;
 using System.Text;
 namespace AlroRo.DeviceSDK.QYDevice

@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Text;
 using System.Xml;
 
 namespace AlroRo.DeviceSDK.XLTDevice

@@ -1,11 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
-using System.Net.Http;
-using AlroRo.DeviceSDK;
-using AlroRo.DeviceSDK.ZSDevice;
 using Newtonsoft.Json;
 
 namespace AlroRo.DeviceSDK.ZSDevice
