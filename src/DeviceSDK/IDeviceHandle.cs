@@ -30,7 +30,7 @@ namespace AlroRo.DeviceSDK
     public delegate void addDeviceInfo(DeviceInfo device);
 
     /// <summary>
-    /// //设备类型枚举
+    /// 设备类型枚举
     /// <para> 每新增一种摄像机SDK类都需要添加一个类型枚举</para>
     /// </summary>
     public enum DeviceTypeEnum

@@ -1,7 +1,7 @@
 namespace AlroRo.DeviceSDK.lmp
 {
     /// <summary>
-    /// 芊熠
+    /// 千里马
     /// </summary>
     internal class QLMSdkImpl : IDeviceHandle
     {
