@@ -82,8 +82,8 @@ namespace AlroRo.DeviceSDK.XLTDevice
                 int pInCfgBufSize = 1024 * 1024;
                 byte[] pInCfgBuf = new byte[pInCfgBufSize];
                 int pInCfgLen = 0;
-                int parseRet = XltLPRSDK.HVAPI_GetParamEx(hd, pInCfgBuf, pInCfgBufSize, out pInCfgLen);
-                if (parseRet != 0)
+                int ret = XltLPRSDK.HVAPI_GetParamEx(hd, pInCfgBuf, pInCfgBufSize, out pInCfgLen);
+                if (ret != 0)
                 {
                     return false;
                 }
@@ -113,9 +113,9 @@ namespace AlroRo.DeviceSDK.XLTDevice
                     return false;
                 }
                 // The SDK reads the document up to its first NUL, so one is sent after the text.
-                parseRet = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr + "\0"));
+                ret = XltLPRSDK.HVAPI_SetParamEx(hd, System.Text.Encoding.GetEncoding("GB2312").GetBytes(xmlStr + "\0"));
 
-                return parseRet == 0;
+                return ret == 0;
             }
             finally
             {
